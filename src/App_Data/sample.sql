@@ -1,0 +1,4 @@
+-- A few sample rows for SamplePSTConnectionString, loaded after psttable.sql.
+INSERT INTO psttable VALUES (0, 'PST Manager', 'Client', 'SALES-PC01', 'C:\Users\anna\Documents\Outlook\archive.pst', 'Archive', 524288, '01/01/1980 00:00:00', '01/01/2050 00:00:00', 12, 8400, 950, '03/14/2010 09:12:00', '09/20/2010 16:40:00', 0, 0, 'Anna Berg', '/o=Example/ou=Sales/cn=Recipients/cn=aberg', 498073600, 0);
+INSERT INTO psttable VALUES (0, 'PST Manager', 'Client', 'SALES-PC02', 'D:\Mail\2009.pst', '2009', 204800, '01/01/1980 00:00:00', '01/01/2050 00:00:00', 7, 3100, 210, '04/02/2010 11:05:00', '09/21/2010 08:15:00', 0, 0, 'Carl Dahl', '/o=Example/ou=Sales/cn=Recipients/cn=cdahl', 190840832, 0);
+INSERT INTO psttable VALUES (0, 'PST Manager', 'Uncoupled', 'FIN-LAPTOP3', 'C:\Old\personal.pst', 'Personal Folders', 1048576, '01/01/1980 00:00:00', '01/01/2050 00:00:00', 30, 15200, 2300, '05/10/2010 14:30:00', '09/22/2010 10:00:00', 0, 0, 'Unknown', 'Unknown', 1010827264, 0);

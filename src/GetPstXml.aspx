@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeBehind="GetPstXml.aspx.cs" Inherits="GetPstXml" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="PSTDiscovery.asmx.cs" Class="PSTDiscovery" %>
