@@ -45,10 +45,9 @@ public partial class GetPstXml : System.Web.UI.Page
         //Parse the querystring and pull out some paramaters
         try
         {
-            // These reads replace the defaults even with null, so a request without page or rp
-            // loses the defaults of 1 and 20.
-            pageNumber = Request.QueryString["page"];
-            rowsPerPage = Request.QueryString["rp"];
+            // A request without page or rp keeps the defaults of 1 and 20.
+            pageNumber = Request.QueryString["page"] ?? pageNumber;
+            rowsPerPage = Request.QueryString["rp"] ?? rowsPerPage;
 
             sortColumn = Request.QueryString["sortname"];
             // A column name may hold only letters, digits and underscores; anything else,
@@ -169,7 +168,7 @@ public partial class GetPstXml : System.Web.UI.Page
         xRows.AppendChild(xPage);
 
         int iRowCont = 1;
-        // A missing or non-numeric page or rp throws here, outside the try below, and the caller
+        // A non-numeric page or rp throws here, outside the try below, and the caller
         // turns that into the error document.
         int rpp = int.Parse(rowsPerPage);
         int iFirstRow = (((int.Parse(pageNumber)) - 1) * rpp);
