@@ -20,6 +20,12 @@ static class Site
     const string Root = "http://localhost:8080/";
     static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
 
+    // |DataDirectory| in the site's connection string: the site's App_Data, as the host sets it.
+    static Site()
+    {
+        AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../src/App_Data")));
+    }
+
     public static string Get(string page)
     {
         return client.GetStringAsync(Root + page).Result;
@@ -62,7 +68,6 @@ static class Site
     /// </summary>
     public static void WriteBehindExpiry(string record)
     {
-        AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../src/App_Data")));
         var data = new DiscoveryData(record);
         Assert.True(data.IsValid);
         var conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|pst.db");
