@@ -106,7 +106,7 @@ public partial class GetPstXml : System.Web.UI.Page
             {
                 m_logger.ErrorException("GetPstXml - Error whilst getting data from database and building XML", ex);
 
-                xDoc = GenerateXmlErrorDocument("Problem connecting to the database : " + ex.ToString());
+                xDoc = GenerateXmlErrorDocument("Problem connecting to the database");
 
                 //Write the data to the response
                 xDoc.Save(Response.OutputStream);

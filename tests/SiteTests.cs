@@ -89,7 +89,7 @@ public class FeedTests
 
         var rows = Site.Rows(Site.Feed("?page=two&rp=2"));
         Assert.Equal("Error", rows.Single()[0]);
-        Assert.Contains("Problem connecting to the database", rows[0][1]);
+        Assert.Equal("Problem connecting to the database", rows[0][1]);
     }
 
     [Fact]
