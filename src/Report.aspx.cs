@@ -50,8 +50,8 @@ public partial class Report : System.Web.UI.Page
         try
         {
             // get the exec summary default text from the local file.
-            System.IO.TextReader reader = System.IO.File.OpenText(Server.MapPath("DefaultExecSummary.txt"));
-            execSummaryText = reader.ReadToEnd();
+            using (System.IO.TextReader reader = System.IO.File.OpenText(Server.MapPath("DefaultExecSummary.txt")))
+                execSummaryText = reader.ReadToEnd();
         }
         catch (Exception ex)
         {

@@ -1,5 +1,6 @@
 extern alias site;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -41,6 +42,14 @@ static class Site
     public static string[][] Rows(XElement feed)
     {
         return feed.Elements("row").Select(r => r.Elements("cell").Select(c => c.Value).ToArray()).ToArray();
+    }
+
+    /// <summary>The open file descriptors, in any process here, on the site's file of that name.</summary>
+    public static string[] OpenHandles(string file)
+    {
+        var find = new ProcessStartInfo("find", "/proc -maxdepth 3 -path \"/proc/[0-9]*/fd/*\" -lname \"*/src/" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+        using (var process = Process.Start(find))
+            return process.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
     }
 
     /// <summary>Posts a SOAP 1.1 call to PSTDiscovery.asmx and answers the result element's text.</summary>

@@ -139,5 +139,6 @@ public class PageTests
         Assert.Contains("<li>PSTs: 1</li> <li>Message size: 3.00 MB</li> <li>Size on disc: 2.00 MB</li> <li>Messages: 40</li>", page.Substring(0, disconnected));
         Assert.Contains("<li>PSTs: 1</li> <li>Message size: 1.00 MB</li> <li>Size on disc: 1.00 MB</li> <li>Messages: 10</li>", page.Substring(disconnected));
         Assert.Contains("Of the 2 PSTs found, 1 (50% of them) are disconnected, holding 10 messages and 25% of the 4.00 MB of mail found.", page);
+        Assert.Empty(Site.OpenHandles("DefaultExecSummary.txt"));
     }
 }
