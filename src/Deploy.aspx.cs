@@ -31,7 +31,7 @@ public partial class Deploy : System.Web.UI.Page
 		} 
 		
 		// do the replacement.
-		if (hostName != null && url != null)
+		if (hostName != "NOT FOUND" && protocol != "NOT FOUND")
 		{
 			connText.InnerText = connText.InnerText.Replace("{0}", hostName).Replace("{1}", url);
 			disc1Text.InnerText = disc1Text.InnerText.Replace("{0}", hostName).Replace("{1}", url);

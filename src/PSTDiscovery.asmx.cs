@@ -71,6 +71,7 @@ public class PSTDiscovery : System.Web.Services.WebService
 
 			if( discoverData.IsValid )
 			{
+				OleDbConnection conn = null;
 				try
 				{
 					// build the db connection.
@@ -80,7 +81,7 @@ public class PSTDiscovery : System.Web.Services.WebService
 					string sqlCountString = discoverData.GetSqlCountString;
 
 					// open db connection.
-					OleDbConnection conn = new OleDbConnection(connString);
+					conn = new OleDbConnection(connString);
 					conn.Open();
 
 					// build db command class
@@ -136,6 +137,11 @@ public class PSTDiscovery : System.Web.Services.WebService
 				catch(Exception ex) 
 				{
 					m_logger.ErrorException("PSTManager - Error querying or connecting to database", ex);
+				}
+				finally
+				{
+					if (conn != null && conn.State != System.Data.ConnectionState.Closed)
+						conn.Close();
 				}
 			}
 			else
