@@ -59,7 +59,7 @@ public partial class GetPstXml : System.Web.UI.Page
             }
 
             // A missing sortorder throws here, so the catch below keeps whatever values were
-            // already read, and sortColumn may then still be null.
+            // already read.
             sortOrder = Request.QueryString["sortorder"].ToUpper();
             if ((sortOrder != "ASC") && (sortOrder != "DESC"))
             {
@@ -229,7 +229,7 @@ public partial class GetPstXml : System.Web.UI.Page
         return xDoc;
     }
 
-    private XmlDocument GenerateXmlErrorDocument(string p)
+    private XmlDocument GenerateXmlErrorDocument(string message)
     {
         XmlDocument xDoc = new XmlDocument();
         XmlDeclaration xDec = xDoc.CreateXmlDeclaration("1.0", "utf-8", null);
@@ -242,14 +242,13 @@ public partial class GetPstXml : System.Web.UI.Page
         xRows.AppendChild(CreateElement(xDoc, "page", "1"));
         xRows.AppendChild(CreateElement(xDoc, "total", "1"));
 
-        XmlElement xRow;
-        xRow = CreateElement(xDoc, "row", null);
+        XmlElement xRow = CreateElement(xDoc, "row", null);
         xRow.Attributes.Append(xDoc.CreateAttribute("id"));
         xRow.Attributes.Item(0).InnerText = "1";
 
         // Nine cells match the nine columns written for a normal row.
         xRow.AppendChild(CreateElement(xDoc, "cell", "Error"));
-        xRow.AppendChild(CreateElement(xDoc, "cell", p));
+        xRow.AppendChild(CreateElement(xDoc, "cell", message));
         xRow.AppendChild(CreateElement(xDoc, "cell", "Error"));
         xRow.AppendChild(CreateElement(xDoc, "cell", "Error"));
         xRow.AppendChild(CreateElement(xDoc, "cell", "Error"));
@@ -265,57 +264,57 @@ public partial class GetPstXml : System.Web.UI.Page
         return xDoc;
     }
 
-    private XmlElement CreateElement(XmlDocument xD, string p, string p_2)
+    private XmlElement CreateElement(XmlDocument xDoc, string name, string text)
     {
-        XmlElement xE = xD.CreateElement(p);
-        if (p_2 != null)
-            xE.InnerText = p_2;
+        XmlElement xE = xDoc.CreateElement(name);
+        if (text != null)
+            xE.InnerText = text;
         return xE;
     }
 
     /// <summary>
     /// Each cell helper appends exactly one cell whether or not the read succeeds.
     /// </summary>
-    private void AddDateCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string p)
+    private void AddDateCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string columnName)
     {
         XmlElement xCell = xDoc.CreateElement("cell");
         // Any read failure, including a DBNull value or a missing column, leaves the cell empty so
         // the row keeps its column positions.
-        try { DateTime dCell = dbRdr.GetDateTime(dbRdr.GetOrdinal(p)); string sCell = dCell.ToString(); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
+        try { DateTime dCell = dbRdr.GetDateTime(dbRdr.GetOrdinal(columnName)); string sCell = dCell.ToString(); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
         catch { }
         xRow.AppendChild(xCell);
     }
 
-    private void AddIntCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string p)
+    private void AddIntCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string columnName)
     {
         XmlElement xCell = xDoc.CreateElement("cell");
-        try { int dCell = dbRdr.GetInt32(dbRdr.GetOrdinal(p)); string sCell = dCell.ToString(); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
+        try { int dCell = dbRdr.GetInt32(dbRdr.GetOrdinal(columnName)); string sCell = dCell.ToString(); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
         catch { }
         xRow.AppendChild(xCell);
     }
 
-    private void AddDoubleCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string p)
+    private void AddDoubleCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string columnName)
     {
         XmlElement xCell = xDoc.CreateElement("cell");
         // The format "#" rounds to a whole number and renders zero as an empty string.
-        try { double dCell = dbRdr.GetDouble(dbRdr.GetOrdinal(p)); string sCell = dCell.ToString("#"); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
+        try { double dCell = dbRdr.GetDouble(dbRdr.GetOrdinal(columnName)); string sCell = dCell.ToString("#"); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
         catch { }
         xRow.AppendChild(xCell);
     }
 
-    private void AddDoubleCellNodeK(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string p)
+    private void AddDoubleCellNodeK(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string columnName)
     {
         XmlElement xCell = xDoc.CreateElement("cell");
         // The stored value is divided by 1024 before rounding, so 2048 is written as 2.
-        try { double dCell = dbRdr.GetDouble(dbRdr.GetOrdinal(p))/1024; string sCell = dCell.ToString("#"); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
+        try { double dCell = dbRdr.GetDouble(dbRdr.GetOrdinal(columnName))/1024; string sCell = dCell.ToString("#"); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
         catch { }
         xRow.AppendChild(xCell);
     }
 
-    private void AddTextCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string p)
+    private void AddTextCellNode(XmlDocument xDoc, XmlElement xRow, OleDbDataReader dbRdr, string columnName)
     {
         XmlElement xCell = xDoc.CreateElement("cell");
-        try { string sCell = dbRdr.GetString(dbRdr.GetOrdinal(p)); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
+        try { string sCell = dbRdr.GetString(dbRdr.GetOrdinal(columnName)); xCell.InnerXml = xDoc.CreateCDataSection(sCell).OuterXml; }
         catch { }
         xRow.AppendChild(xCell);
     }
