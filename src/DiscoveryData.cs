@@ -211,36 +211,36 @@ public class DiscoveryData
 		}
 	}
 
-	private string ValidateString(string p)
+	private string ValidateString(string field)
 	{
         string validStr = "Unknown";
-		if (p == null || String.Empty == p)
+		if (field == null || String.Empty == field)
 		{
-			m_logger.Info("DiscoveryData - Got invalid string data : " + p);
+			m_logger.Info("DiscoveryData - Got invalid string data : " + field);
 			isValid = false;
 		} 
 		else 
 		{
-			validStr = ReplaceSuspectChars(p);
+			validStr = ReplaceSuspectChars(field);
 		}
 		return validStr;
 	}
 
-	private string ReplaceSuspectChars(string p)
+	private string ReplaceSuspectChars(string field)
 	{
-		string retVal = p.Replace("\"", "_");
+		string retVal = field.Replace("\"", "_");
 		retVal = retVal.Replace("'", "_");
 		retVal = retVal.Replace(";", "_");
 		return retVal;
 	}
 
-	private long ValidateNumber(string p)
+	private long ValidateNumber(string field)
 	{
 		long val = 0;
-		bool result = Int64.TryParse(p, out val);
+		bool result = Int64.TryParse(field, out val);
 		if (!result)
 		{
-			m_logger.Info("DiscoveryData - Got invalid ulong data : " + p);
+			m_logger.Info("DiscoveryData - Got invalid ulong data : " + field);
 			isValid = false;
 		}
 		return val;
