@@ -65,10 +65,10 @@ public partial class Report : System.Web.UI.Page
             string udi = ConfigurationSettings.AppSettings["seqnumber"];
             m_logger.Info("Report - Using PstExecSummary URL of : " + webserviceUrl);
             m_logger.Info("Report - Using CustomerId from the web.config file");
-            PstExecSummaryWebService.PstExecSummary pseo = new PstExecSummaryWebService.PstExecSummary();
-            pseo.Url = webserviceUrl;
+            PstExecSummaryWebService.PstExecSummary execSummaryService = new PstExecSummaryWebService.PstExecSummary();
+            execSummaryService.Url = webserviceUrl;
 
-            string execText = pseo.GetExecSummary(udi, connPSTsTotal, connPSTsTotalSize, connPSTsTotalDisc, connPSTsTotalMsgs,
+            string execText = execSummaryService.GetExecSummary(udi, connPSTsTotal, connPSTsTotalSize, connPSTsTotalDisc, connPSTsTotalMsgs,
                 discPSTsTotal, discPSTsTotalSize, discPSTsTotalDisc, discPSTsTotalMsgs);
 
             if (execText != null && String.Empty != execText)
